@@ -7,6 +7,7 @@ using Torritix.Connections.LicensingClient.Response;
 using Torritix.Connections.LicensingClient.Util;
 using Torritix.Connections.LicensingClient.Caching;
 using System.Net;
+using LicensingException = Torritix.Connections.LicensingClient.Proxy.LicensingException;
 namespace Torritix.Connections.LicensingClient
 {
     /// <summary>
@@ -187,7 +188,7 @@ namespace Torritix.Connections.LicensingClient
                 // server rejected. For example, 10 requested with 3 rejected reports 7. This
                 // assumes devicesnotallocated is not null.
                 lStats.LicensesAllocatedForFeature = noOfLicenses - lr.devicesnotallocated.Length;
-                if (lr.error == ResponseError.NoResponse || lr.error == ResponseError.DatabaseException || lr.error == ResponseError.TransactionFailureException)
+                if (lr.error == ResponseError.ConnectionFailed || lr.error == ResponseError.DatabaseException || lr.error == ResponseError.TransactionFailureException)
                 {
                     if (lr.error == ResponseError.DatabaseException)
                     {
@@ -215,7 +216,7 @@ namespace Torritix.Connections.LicensingClient
                             lStats.ErrorType = ErrorType.TransactionFailureException;
                         }
                     }
-                    else if (lr.error == ResponseError.NoResponse)
+                    else if (lr.error == ResponseError.ConnectionFailed)
                     {
                         lStats.ErrorType = ErrorType.ConnectionFailed;
                         lStats.ResponseCode = ResponseCode.Unexpected;

@@ -9,12 +9,19 @@ namespace Torritix.Connections.LicensingClient.Util
     /// </summary>
     public class LicenseSoapClient : SoapHttpClientProtocol
     {
+        /// <summary>
+        /// Leaves the proxy without an address until SetConnection gives it one.
+        /// </summary>
+        protected LicenseSoapClient()
+        {
+        }
+
         protected LicenseSoapClient(ConnectionBase connection, string webService)
         {
             SetConnection(connection, webService);
         }
 
-        private void SetConnection(ConnectionBase connection, string webService)
+        protected void SetConnection(ConnectionBase connection, string webService)
         {
             // The relative service path is appended directly to the address text, so the base
             // address needs its trailing slash.

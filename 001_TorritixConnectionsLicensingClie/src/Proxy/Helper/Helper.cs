@@ -39,7 +39,7 @@ namespace Torritix.Connections.LicensingClient.Proxy.Helper
             {
                 errorType = ErrorType.CredentialsNotSet;
             }
-            else if (error.ToLower().ToString().Equals(ErrorType.DatabaseException.ToString()))
+            else if (error.ToString().Equals(ErrorType.DatabaseException.ToString()))
             {
                 errorType = ErrorType.DatabaseException;
             }
