@@ -95,6 +95,50 @@ namespace OOBHelper
             }
         }
 
+        /// <summary>
+        /// Opens a session to the device from the connection properties.
+        /// </summary>
+        private IWSManSession OpenSession()
+        {
+            WSManAutomation.WSManClass objSession = new WSManAutomation.WSManClass();
+            
+            objConnectionOptions = (WSManAutomation.IWSManConnectionOptions)objSession.CreateConnectionOptions();
+            
+            objConnectionOptions.UserName = UserName;
+            
+            objConnectionOptions.Password = Password;
+
+            int m_SessionFlags = 0;
+            
+            if (SkipCNCheck)
+            {
+                m_flagSkipCNCheck = objSession.SessionFlagSkipCNCheck();
+            }
+            if (!string.IsNullOrEmpty(Encoding) && Encoding.ToUpper().Equals(HelperConstants.UTF_ENCODING))
+            {
+                m_flagSkipEncoding = objSession.SessionFlagUTF8();
+            }
+            if (SkipCACheck)
+            {
+                m_flagSkipCACheck = objSession.SessionFlagSkipCACheck();
+            }                
+            
+            m_SessionFlags = m_flagSkipEncoding |
+                             objSession.SessionFlagUseBasic() |
+                             m_flagSkipCNCheck |
+                             m_flagSkipCACheck |
+                             objSession.SessionFlagCredUsernamePassword();                
+
+            string strConnection = HelperConstants.HTTPS_HEADER
+                                   + IpAddress
+                                   + HelperConstants.COLON
+                                   + Port.ToString();
+            
+            return (WSManAutomation.IWSManSession)objSession.CreateSession(strConnection,
+                                            m_SessionFlags,
+                                            objConnectionOptions);
+        }
+
         public DictionaryClass GetProfileDictionary()
         {
             string errmsg = string.Empty;
@@ -104,43 +148,7 @@ namespace OOBHelper
                 timeStampFlag = true;
                 startTimeStamp = System.DateTime.Now;
 
-                WSManAutomation.WSManClass objSession = new WSManAutomation.WSManClass();
-                
-                objConnectionOptions = (WSManAutomation.IWSManConnectionOptions)objSession.CreateConnectionOptions();
-                
-                objConnectionOptions.UserName = UserName;
-                
-                objConnectionOptions.Password = Password;
-
-                int m_SessionFlags = 0;
-                
-                if (SkipCNCheck)
-                {
-                    m_flagSkipCNCheck = objSession.SessionFlagSkipCNCheck();
-                }
-                if (!string.IsNullOrEmpty(Encoding) && Encoding.ToUpper().Equals(HelperConstants.UTF_ENCODING))
-                {
-                    m_flagSkipEncoding = objSession.SessionFlagUTF8();
-                }
-                if (SkipCACheck)
-                {
-                    m_flagSkipCACheck = objSession.SessionFlagSkipCACheck();
-                }                
-                
-                m_SessionFlags = m_flagSkipEncoding |
-                                 objSession.SessionFlagUseBasic() |
-                                 m_flagSkipCNCheck |
-                                 m_flagSkipCACheck |
-                                 objSession.SessionFlagCredUsernamePassword();                
-
-                string strConnection = HelperConstants.HTTPS_HEADER
-                                       + IpAddress
-                                       + HelperConstants.COLON
-                                       + Port.ToString();
-                
-                IWSManSession objWsManSession = (WSManAutomation.IWSManSession)objSession.CreateSession(strConnection,
-                                                    m_SessionFlags,
-                                                    objConnectionOptions);
+                IWSManSession objWsManSession = OpenSession();
 
                 profileDictionary = new DictionaryClass();
                 
@@ -171,7 +179,10 @@ namespace OOBHelper
                     }
                     finally
                     {
-                        Marshal.ReleaseComObject(objWsManSession);
+                        if (Marshal.IsComObject(objWsManSession))
+                        {
+                            Marshal.ReleaseComObject(objWsManSession);
+                        }
                         System.EnterpriseServices.ContextUtil.DeactivateOnReturn = false;
                     }
                 }                
@@ -185,10 +196,37 @@ namespace OOBHelper
             }
             finally
             {
-                if (objConnectionOptions != null)
+                if (objConnectionOptions != null && Marshal.IsComObject(objConnectionOptions))
                 {
                     Marshal.ReleaseComObject(objConnectionOptions);
                 }                
+            }
+        }
+
+        public string ConfigureTrapDestination(string MSIPlist, string MSFQDN)
+        {
+            try
+            {
+                timeStampFlag = true;
+                startTimeStamp = System.DateTime.Now;
+                using (TrapConfiguration trapConfiguration = new TrapConfiguration())
+                {
+                    return trapConfiguration.ConfigureTrapDestination(OpenSession(), MSIPlist, MSFQDN);
+                }
+            }
+            catch (Exception e)
+            {
+                errorTimeStamp = System.DateTime.Now;
+                CaptureExeption(e, MSIPlist);
+                return null;
+            }
+        }
+
+        public void ClearProfileDictionary()
+        {
+            if (profileDictionary != null)
+            {
+                profileDictionary.RemoveAll();
             }
         }
 
@@ -249,17 +287,17 @@ namespace OOBHelper
 
         public int GetDllMajorVersion()
         {
-            return System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major;
+            return System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.Major;
         }
 
         public int GetDllMinorVersion()
         {
-            return System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Minor;
+            return System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.Minor;
         }
 
         public string GetHelperUtilityName()
         {
-            return System.Reflection.Assembly.GetEntryAssembly().GetName().FullName;
+            return System.Reflection.Assembly.GetExecutingAssembly().GetName().FullName;
         }
 
         public ILicenseUsageMetrics GetNodeLicenseStatus(string productName, string productVersion, string featureName, string deviceServiceTag)
