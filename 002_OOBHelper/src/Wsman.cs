@@ -209,10 +209,7 @@ namespace OOBHelper
             {
                 timeStampFlag = true;
                 startTimeStamp = System.DateTime.Now;
-                using (TrapConfiguration trapConfiguration = new TrapConfiguration())
-                {
-                    return trapConfiguration.ConfigureTrapDestination(OpenSession(), MSIPlist, MSFQDN);
-                }
+                return new TrapConfiguration().ConfigureTrapDestination(OpenSession(), MSIPlist, MSFQDN);
             }
             catch (Exception e)
             {

@@ -1,7 +1,7 @@
 // Stand-in for the Windows WS-Management automation library (COM, WSManAutomation), which has no
 // package and no COM here. The device behind a session is not rebuilt: it is the list of instances
 // in an XML file, named by the WSMAN_DEVICE_FILE environment variable (default: SampleDevice.xml
-// beside this assembly), each a child element of the root named by its class. What a session
+// in the program folder), each a child element of the root named by its class. What a session
 // writes is kept for the life of the process.
 using System;
 using System.Collections.Generic;
@@ -46,7 +46,7 @@ namespace WSManAutomation
             string file = Environment.GetEnvironmentVariable("WSMAN_DEVICE_FILE");
             if (string.IsNullOrEmpty(file))
             {
-                file = Path.Combine(Path.GetDirectoryName(typeof(WSManClass).Assembly.Location), "SampleDevice.xml");
+                file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SampleDevice.xml");
             }
             lock (devices)
             {

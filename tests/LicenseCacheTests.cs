@@ -1,0 +1,125 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Torritix.Connections.LicensingClient;
+using Torritix.Connections.LicensingClient.Caching;
+using Torritix.Connections.LicensingClient.Proxy;
+using Torritix.Connections.LicensingClient.Util;
+using Xunit;
+
+namespace Tests
+{
+    [Collection("service")]
+    public class LicenseCacheTests
+    {
+        private readonly ServiceFixture service;
+
+        public LicenseCacheTests(ServiceFixture service)
+        {
+            this.service = service;
+        }
+
+        private static string Key(string tag)
+        {
+            return "Cached" + CachingConstants.licenseFieldDelim + "2" + CachingConstants.licenseFieldDelim + "Monitoring" + CachingConstants.licenseFieldDelim + tag;
+        }
+
+        private static string[] FileKeys(string folder)
+        {
+            return File.ReadAllLines(folder + "LicenseCache.lic").Select(l => l.Split('=')[0]).ToArray();
+        }
+
+        private static LicenseCachedObject Grant(int days)
+        {
+            return new LicenseCachedObject { count = 1, expiryDate = DateTime.Now.AddDays(days) };
+        }
+
+        [Fact]
+        public void ConfigureCreatesTheCacheOnce()
+        {
+            LicenseCacheManager first = Singleton<ConnectionManager>.Instance.LicenseCacheManager;
+            Assert.NotNull(first);
+            Assert.True(File.Exists(service.LicenseFolder + "LicenseCache.lic"));
+            LicenseManager.Configure(service.Url, 30, null);
+            Assert.Same(first, Singleton<ConnectionManager>.Instance.LicenseCacheManager);
+        }
+
+        [Fact]
+        public void CacheManagerKeepsItemsAndTheirFile()
+        {
+            string folder = ServiceFixture.NewFolder();
+            LicenseManager.Initialize(folder);
+            var cache = new LicenseCacheManager();
+            LicenseCachedObject grant = Grant(1);
+            cache.addLicensetoCache(Key("A"), grant);
+            Assert.Equal(new[] { Key("A") + "=" + grant.expiryDate }, File.ReadAllLines(folder + "LicenseCache.lic"));
+            Assert.Same(grant, cache.getLicenseFromCache(Key("A")));
+            Assert.Equal(1, cache.getCachedObjectsCount());
+
+            LicenseCachedObject edited = Grant(2);
+            cache.editObjectInCache(Key("A"), edited);
+            Assert.Same(edited, cache.getLicenseFromCache(Key("A")));
+
+            cache.removeLicensefromCache(Key("A"));
+            Assert.Null(cache.getLicenseFromCache(Key("A")));
+            Assert.Equal(new[] { Key("A") }, FileKeys(folder));
+            cache.deleteCachedLicenseInFile(Key("A"));
+            Assert.Empty(FileKeys(folder));
+
+            cache.addLicensetoCache(Key("B"), Grant(1));
+            cache.flushCache();
+            Assert.Equal(0, cache.getCachedObjectsCount());
+            Assert.Empty(FileKeys(folder));
+            LicenseManager.Initialize(service.LicenseFolder);
+        }
+
+        [Fact]
+        public void FileKeepsTheFirstDateAndIsReloaded()
+        {
+            string folder = ServiceFixture.NewFolder();
+            LicenseManager.Initialize(folder);
+            var cache = new LicenseCacheManager();
+            LicenseCachedObject first = Grant(1);
+            cache.addLicensetoCache(Key("C"), first);
+            cache.addLicensetoCache(Key("C"), Grant(3));
+            Assert.Equal(new[] { Key("C") + "=" + first.expiryDate }, File.ReadAllLines(folder + "LicenseCache.lic"));
+
+            var reloaded = new LicenseCacheManager();
+            Assert.Equal(1, reloaded.getCachedObjectsCount());
+            Assert.Equal(first.expiryDate.ToString(), reloaded.getLicenseFromCache(Key("C")).expiryDate.ToString());
+            reloaded.flushCache();
+            cache.flushCache();
+            LicenseManager.Initialize(service.LicenseFolder);
+        }
+
+        [Fact]
+        public void RemovedAndExpiredGrantsAreHandedBack()
+        {
+            LicenseCacheManager cache = Singleton<ConnectionManager>.Instance.LicenseCacheManager;
+            cache.addLicensetoCache(Key("Removed"), Grant(1));
+            cache.addLicensetoCache(Key("Expired"), Grant(-1));
+            Assert.Equal(2, FileKeys(service.LicenseFolder).Length);
+
+            cache.removeLicensefromCache(Key("Removed"));
+            Assert.Equal(new[] { Key("Expired") }, FileKeys(service.LicenseFolder));
+
+            for (int i = 0; i < 50 && FileKeys(service.LicenseFolder).Length > 0; i++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.Empty(FileKeys(service.LicenseFolder));
+            Assert.Equal(0, cache.getCachedObjectsCount());
+        }
+
+        [Fact]
+        public void NoLicenceDataFlushesTheCache()
+        {
+            LicenseCacheManager cache = Singleton<ConnectionManager>.Instance.LicenseCacheManager;
+            cache.addLicensetoCache(Key("Flushed"), Grant(1));
+            LicenseManager.ViewLicenseStatistics("Cached", 2.0f, "Monitoring");
+            Assert.Equal(0, cache.getCachedObjectsCount());
+            Assert.Empty(FileKeys(service.LicenseFolder));
+        }
+    }
+}
