@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using Torritix.Connections.LicensingClient;
 using Torritix.Connections.LicensingClient.Caching;
+using Torritix.Connections.LicensingClient.Caching.CacheProvider.InMemEntCache;
 using Torritix.Connections.LicensingClient.Proxy;
 using Torritix.Connections.LicensingClient.Util;
 using Xunit;
@@ -20,9 +21,9 @@ namespace Tests
             this.service = service;
         }
 
-        private static string Key(string tag)
+        private static string Key(string tag, string feature = "Monitoring")
         {
-            return "Cached" + CachingConstants.licenseFieldDelim + "2" + CachingConstants.licenseFieldDelim + "Monitoring" + CachingConstants.licenseFieldDelim + tag;
+            return "Cached" + CachingConstants.licenseFieldDelim + "2" + CachingConstants.licenseFieldDelim + feature + CachingConstants.licenseFieldDelim + tag;
         }
 
         private static string[] FileKeys(string folder)
@@ -94,9 +95,14 @@ namespace Tests
         }
 
         [Fact]
-        public void RemovedAndExpiredGrantsAreHandedBack()
+        public void RemovedFlushedAndExpiredGrantsAreHandedBack()
         {
             LicenseCacheManager cache = Singleton<ConnectionManager>.Instance.LicenseCacheManager;
+            Singleton<FeatureState>.Instance.LicenseFeatureState["Flushed"] = 1;
+            cache.addLicensetoCache(Key("Flushed", "Flushed"), Grant(1));
+            cache.flushCache();
+            Assert.False(Singleton<FeatureState>.Instance.LicenseFeatureState.ContainsKey("Flushed"));
+
             cache.addLicensetoCache(Key("Removed"), Grant(1));
             cache.addLicensetoCache(Key("Expired"), Grant(-1));
             Assert.Equal(2, FileKeys(service.LicenseFolder).Length);
@@ -110,6 +116,21 @@ namespace Tests
             }
             Assert.Empty(FileKeys(service.LicenseFolder));
             Assert.Equal(0, cache.getCachedObjectsCount());
+        }
+
+        [Fact]
+        public void ProviderBuiltByHandKeepsItems()
+        {
+            var provider = new InMemEntCacheProvider();
+            provider.InitializeCacheProvider(true);
+            provider.addObjtoCache(Key("Hand"), Grant(1), DateTime.Now.AddDays(1));
+            Assert.False(provider.addObjtoCache(Key("Hand"), Grant(1), DateTime.Now.AddDays(1), false));
+            Assert.NotNull(provider.getCachedObject(Key("Hand")));
+            provider.removeObjfromCache(Key("Hand"));
+            Assert.Null(provider.getCachedObject(Key("Hand")));
+            provider.editCachedObject(Key("Hand"), Grant(1));
+            provider.flushCache();
+            Assert.Equal(0, provider.getCachedObjCount());
         }
 
         [Fact]
