@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Torritix.Connections.LicensingClient;
 using Torritix.Connections.LicensingClient.Proxy;
 using Torritix.Connections.LicensingClient.Proxy.Helper;

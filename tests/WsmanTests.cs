@@ -33,7 +33,6 @@ namespace Tests
         private static IData[] Instances(Wsman wsman, string profile)
         {
             wsman.ProfileNameArrayObj = new[] { profile };
-            object key = profile;
             var values = (object[])wsman.GetProfileDictionary().Items();
             return ((DataEnumerator)values[0]).Cast<IData>().ToArray();
         }
