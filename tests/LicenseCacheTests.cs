@@ -36,6 +36,15 @@ namespace Tests
             return new LicenseCachedObject { count = 1, expiryDate = DateTime.Now.AddDays(days) };
         }
 
+        /// <summary>A cache manager whose file is in the folder given; the client's own folder is set back at once.</summary>
+        private LicenseCacheManager CacheIn(string folder)
+        {
+            LicenseManager.Initialize(folder);
+            var cache = new LicenseCacheManager();
+            LicenseManager.Initialize(service.LicenseFolder);
+            return cache;
+        }
+
         [Fact]
         public void ConfigureCreatesTheCacheOnce()
         {
@@ -50,8 +59,7 @@ namespace Tests
         public void CacheManagerKeepsItemsAndTheirFile()
         {
             string folder = ServiceFixture.NewFolder();
-            LicenseManager.Initialize(folder);
-            var cache = new LicenseCacheManager();
+            LicenseCacheManager cache = CacheIn(folder);
             LicenseCachedObject grant = Grant(1);
             cache.addLicensetoCache(Key("A"), grant);
             Assert.Equal(new[] { Key("A") + "=" + grant.expiryDate }, File.ReadAllLines(folder + "LicenseCache.lic"));
@@ -72,26 +80,23 @@ namespace Tests
             cache.flushCache();
             Assert.Equal(0, cache.getCachedObjectsCount());
             Assert.Empty(FileKeys(folder));
-            LicenseManager.Initialize(service.LicenseFolder);
         }
 
         [Fact]
         public void FileKeepsTheFirstDateAndIsReloaded()
         {
             string folder = ServiceFixture.NewFolder();
-            LicenseManager.Initialize(folder);
-            var cache = new LicenseCacheManager();
+            LicenseCacheManager cache = CacheIn(folder);
             LicenseCachedObject first = Grant(1);
             cache.addLicensetoCache(Key("C"), first);
             cache.addLicensetoCache(Key("C"), Grant(3));
             Assert.Equal(new[] { Key("C") + "=" + first.expiryDate }, File.ReadAllLines(folder + "LicenseCache.lic"));
 
-            var reloaded = new LicenseCacheManager();
+            LicenseCacheManager reloaded = CacheIn(folder);
             Assert.Equal(1, reloaded.getCachedObjectsCount());
             Assert.Equal(first.expiryDate.ToString(), reloaded.getLicenseFromCache(Key("C")).expiryDate.ToString());
             reloaded.flushCache();
             cache.flushCache();
-            LicenseManager.Initialize(service.LicenseFolder);
         }
 
         [Fact]
