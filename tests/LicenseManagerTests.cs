@@ -4,6 +4,7 @@ using Torritix.Connections.LicensingClient;
 using Torritix.Connections.LicensingClient.Proxy;
 using Torritix.Connections.LicensingClient.Proxy.Helper;
 using Torritix.Connections.LicensingClient.Response;
+using Torritix.Connections.LicensingClient.Util;
 using Xunit;
 
 namespace Tests
@@ -52,6 +53,10 @@ namespace Tests
             LicenseStatistics stats = LicenseManager.TestLicense();
             Assert.Equal(ResponseCode.Success, stats.ResponseCode);
             Assert.Equal(ErrorType.NoError, stats.ErrorType);
+
+            var proxy = new LicenseService();
+            proxy.SetConnection(new ConnectionBase(service.Url + "Web/LicenseService.asmx"));
+            Assert.NotEmpty(proxy.TestLicense());
         }
 
         [Fact]

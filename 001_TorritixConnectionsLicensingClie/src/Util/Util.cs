@@ -8,14 +8,14 @@ namespace Torritix.Connections.LicensingClient.Util
 {
     /// <summary>
     /// Holds the service address, credentials and socket options that LicenseSoapClient copies onto
-    /// each proxy. Timeout stays zero until a caller sets it.
+    /// each proxy. Timeout starts at the proxy's own default of 100 seconds until a caller sets it.
     /// </summary>
     public class ConnectionBase
     {
         private readonly Uri _address;
         private readonly ICredentials _credentials;
         private bool _unsafeAuthenticatedConnectionSharing;
-        private int _timeout;
+        private int _timeout = 100000;
 
         #region Constructors
         /// <summary>
