@@ -121,8 +121,33 @@ namespace Tests
         {
             Wsman wsman = Device();
             var session = (IWSManSession)new WSManClass().CreateSession("https://127.0.0.1:443", 0, null);
-            Assert.Equal("UpdatedSuccess", new TrapConfiguration().ConfigureTrapDestination(session, "10.1.2.3", ""));
+            var trap = new TrapConfiguration();
+            Assert.Equal("UpdatedSuccess", trap.ConfigureTrapDestination(session, "10.1.2.3", ""));
             Assert.Equal("10.1.2.3", Slot(wsman, Strings, 1));
+            Assert.Equal("UpdatedSuccess", trap.ConfigureTrapDestination(session, "2001:db8::7", ""));
+            Assert.Equal("2001:db8::7", Slot(wsman, Strings, 2));
+        }
+
+        [Theory]
+        [InlineData("Destination")]
+        [InlineData("DestIPv4Addr")]
+        public void TrapDestinationWorksWithFewerThanEightSlots(string attribute)
+        {
+            Wsman wsman = Device(d =>
+            {
+                Free(d, e => e["GroupID"].InnerText.StartsWith("TrapDestination."), "AttributeName", attribute);
+                d.DocumentElement.RemoveChild(d.DocumentElement.ChildNodes.OfType<XmlElement>().First(e => e.LocalName == "DCIM_iDRACCardString" && e["GroupID"].InnerText == "TrapDestination.8"));
+            });
+            Assert.Equal("UpdatedSuccess", wsman.ConfigureTrapDestination("10.1.2.3", ""));
+            Assert.Equal("10.1.2.3", Slot(wsman, Strings, 1));
+        }
+
+        [Fact]
+        public void TrapDestinationJobEndedWithErrorsIsAFailure()
+        {
+            // With one job on the device, the next job it starts is JID_2: that one is recorded as ended with errors.
+            Wsman wsman = Device(d => d.DocumentElement.InnerXml += "<DCIM_LifecycleJob><InstanceID>JID_2</InstanceID><JobStatus>Completed with Errors</JobStatus><PercentComplete>100</PercentComplete></DCIM_LifecycleJob>");
+            Assert.Equal("UpdateFailure", wsman.ConfigureTrapDestination("10.1.2.3", ""));
         }
 
         [Fact]

@@ -18,12 +18,13 @@ namespace OOBHelper
         public void addData(string key, string value)
         {
             int suffix=0;
-            while (dataDictionary.ContainsKey(key))
+            string newKey = key;
+            while (dataDictionary.ContainsKey(newKey))
             {
-                key = key + "_" + suffix++;
+                newKey = key + "_" + suffix++;
             }
 
-            dataDictionary.Add(key, value);
+            dataDictionary.Add(newKey, value);
         }
 
         public string getProfileAttributeValue(string key)

@@ -22,12 +22,12 @@ namespace OOBHelper
     {
         /// <summary>
         /// Filled by GetResponseItems with up to eight string attributes named DestIPv4Addr or
-        /// DestIPv6Addr. Unused entries stay null.
+        /// DestIPv6Addr, and cut to the number found.
         /// </summary>
         XmlDocument[] Wave1Attributes;
         /// <summary>
-        /// Filled by GetResponseItems with up to eight string attributes named Destination. Unused
-        /// entries stay null.
+        /// Filled by GetResponseItems with up to eight string attributes named Destination, and cut
+        /// to the number found.
         /// </summary>
         XmlDocument[] Wave3Attributes;
         /// <summary>
@@ -62,6 +62,7 @@ namespace OOBHelper
         {
             string status = EnumerateIdracString("DCIM_iDRACCardString",session);
             string profileStatus = EnumerateIdracCardEnumerationProfile("DCIM_iDRACCardEnumeration", session);
+            this.SlotStatus = null;
 
             if(status == "success" && profileStatus =="success")
             {
@@ -164,8 +165,8 @@ namespace OOBHelper
                         IPV4[ArrayIndex4++] = address;
                 }
             }
-            // If no address of a family is found, the field keeps its previous value rather than
-            // becoming null.
+            // If no address of a family is found, its field is null.
+            IpV4Address = IpV6Address = null;
             if(IPv4)
             {
                 IpV4Address = IPV4[0];
@@ -249,8 +250,8 @@ namespace OOBHelper
         }
        /// <summary>
        /// Finds the last State attribute whose InstanceID contains id. It copies that attribute's
-       /// AttributeName into attrName and its GroupID into attrValue. If nothing matches,
-       /// objIDracCardString stays null and the next dereference throws.
+       /// AttributeName into attrName and its GroupID into attrValue. If nothing matches, it
+       /// returns false.
        /// </summary>
        public  bool GetIDracSlotStateObject(string id)
         {
@@ -276,6 +277,8 @@ namespace OOBHelper
                     }
                 }
             }
+            if (!found)
+                return false;
             XmlNodeList xmlNodeList1 = objIDracCardString.FirstChild.ChildNodes;
             foreach (XmlNode node in xmlNodeList1)
             {
@@ -349,8 +352,8 @@ namespace OOBHelper
                         tmp.Add(doc);
                     }
                 }
-                // Fixed at eight entries each. A ninth matching attribute throws
-                // IndexOutOfRangeException, which the caller reports as the exception message.
+                // Eight entries each, cut to the number found below. A ninth matching attribute
+                // throws IndexOutOfRangeException, which the caller reports as the exception message.
                 Wave1Attributes = new XmlDocument[8];
                 Wave3Attributes = new XmlDocument[8];
                 if (tmp.Count > 0)
@@ -381,7 +384,9 @@ namespace OOBHelper
                             }
                         }
                     }
-                }                
+                }
+                Array.Resize(ref Wave1Attributes, Index1);
+                Array.Resize(ref Wave3Attributes, Index2);
             }            
         }
 
@@ -391,8 +396,6 @@ namespace OOBHelper
         /// </summary>
         private bool CheckingForMSIPinWave1(string MSIPAddress)
         {
-            // A null entry in the array would throw here. That happens whenever fewer than eight
-            // attributes were found.
             foreach (XmlDocument response in Wave1Attributes)
             {                
                 XmlNodeList xmlNodeList = response.FirstChild.ChildNodes;
@@ -518,7 +521,7 @@ namespace OOBHelper
        }
         /// <summary>
         /// Returns the first Destination attribute whose CurrentValue equals its DefaultValue and
-        /// records its GroupID, name and IsReadOnly. It walks the same fixed eight-entry array.
+        /// records its GroupID, name and IsReadOnly.
         /// </summary>
         private bool CheckForWave3FreeSlot()
         {
@@ -565,16 +568,15 @@ namespace OOBHelper
             return false;
         }
        /// <summary>
-       /// Two steps, each an ApplyAttributes call followed by tracking its job. Step one writes the
-       /// address into the chosen slot. Step two sets the slot's State attribute to Enabled.
-       /// "UpdatedSuccess" is returned only when both jobs succeed.
+       /// Two steps, each an ApplyAttributes call followed by tracking the job it starts. Step one
+       /// writes the address into the chosen slot. Step two sets the slot's State attribute to
+       /// Enabled. "UpdatedSuccess" is returned only when both steps succeed.
        /// </summary>
        private string UpdateTrapDestination(string TrapAddress, IWSManSession session)
         {
             // Checked before any request is sent, so nothing is changed on a read-only slot.
             if (this.isReadOnly == "true")
                 return "FieldIsReadOnly";
-            string status;
             string returnValue = string.Empty;
             string xpath = string.Empty;
             WSManClass className = new WSManClass();
@@ -612,15 +614,13 @@ namespace OOBHelper
                     XmlNode node1 = responseDoc.SelectSingleNode(xpath + "ReturnValue", CreateNsMgr(responseDoc.FirstChild));
                     returnValue = string.Empty;
                     XmlNodeList selectorSet = null;
-                    // A return value of 0 is treated as failure here, and only 4096 leads to job
-                    // tracking. A missing ReturnValue node passes the first test and then throws
-                    // on the second, landing in the generic catch.
+                    // A return value of 0 means the change was applied at once, and only 4096 leads to
+                    // job tracking. A missing ReturnValue node counts as a failure.
                     if ((node1 != null) && (node1.InnerText.CompareTo("0") == 0))
                     {
-                        status = "UpdateFailure";
-                       return status;
+                        updateSuccess = true;
                     }
-                    else if (node1.InnerText.CompareTo("4096") == 0)
+                    else if (node1 != null && node1.InnerText.CompareTo("4096") == 0)
                     {
                         // The job ID is read from the selector whose attribute value is
                         // InstanceID.
@@ -658,9 +658,9 @@ namespace OOBHelper
                 // targets the group that was just written.
                 string dbFQDDStatus1 = "iDRAC.Embedded.1#"+ this.SlotStatus+"#";
               
-                GetIDracSlotStateObject(dbFQDDStatus1);
-                // Sent even if the first job failed, so the slot can end up enabled while holding
-                // its old value.
+                // Sent only when the address was written and the slot's State attribute was found.
+                if (!updateSuccess || !GetIDracSlotStateObject(dbFQDDStatus1))
+                    return "UpdateFailure";
                 string iDRACDestinationInput1 =
                 "<p:" + WSMethods.ApplyAttributes + "_INPUT xmlns:p='http://schemas.dmtf.org/wbem/wscim/1/cim-schema/2/root/dcim/" +
                 WSMANClasses.iDRACCardService + "'>" +
@@ -683,10 +683,9 @@ namespace OOBHelper
                     XmlNodeList selectorSet = null;
                     if ((node1 != null) && (node1.InnerText.CompareTo("0") == 0))
                     {
-                        status = "UpdateFailure";
-                        return status;
+                        result1 = true;
                     }
-                    else if (node1.InnerText.CompareTo("4096") == 0)
+                    else if (node1 != null && node1.InnerText.CompareTo("4096") == 0)
                     {
                         selectorSet = responseDoc1.GetElementsByTagName("wsman:Selector");
 
@@ -717,7 +716,7 @@ namespace OOBHelper
                         }
                     }
                 }
-                // Both jobs must report success.
+                // Both steps must succeed.
                 if (updateSuccess == true)
                 {
                     if(result1 == true)
@@ -884,7 +883,7 @@ namespace OOBHelper
                             success = true;
                             return success;
                         }
-                        else if (stopStatusList[0].ToLower().Contains("failed") || stopStatusList[1].ToLower().Contains("error"))
+                        else if (stopStatusList[0].ToLower().Contains("failed") || stopStatusList[0].ToLower().Contains("error"))
                         {
                             success = false;
                             return success;

@@ -109,6 +109,7 @@ namespace OOBHelper
             objConnectionOptions.Password = Password;
 
             int m_SessionFlags = 0;
+            m_flagSkipCNCheck = m_flagSkipEncoding = m_flagSkipCACheck = 0;
             
             if (SkipCNCheck)
             {
@@ -276,7 +277,7 @@ namespace OOBHelper
 
             string logFilePath = dirPath
                                  + HelperConstants.WSMAN_LOG_FILE
-                                 + IpAddress.Replace(".", "_").Replace(":", "_")
+                                 + (IpAddress ?? string.Empty).Replace(".", "_").Replace(":", "_")
                                  + "_{" + Guid.NewGuid() + "}"
                                  + ".log";
             File.AppendAllText(logFilePath, ExceptionMsg.ToString());
