@@ -41,7 +41,7 @@ namespace OOBHelper
         /// The GroupID of the free slot chosen by a free-slot check. It is also used as the prefix
         /// of the attribute name written in UpdateTrapDestination.
         /// </summary>
-        private string SlotStatus;
+        private string SlotGroupID;
         private string AttributeName, IpV4Address, IpV6Address;
         /// <summary>
         /// The IsReadOnly text of the chosen slot. UpdateTrapDestination refuses to write when it
@@ -52,7 +52,7 @@ namespace OOBHelper
         /// Set by GetIDracSlotStateObject from the matching State attribute and used to build the
         /// enable request.
         /// </summary>
-        string attrName, attrValue;
+        string attrName, attrGroupID;
         /// <summary>
         /// Returns "AlreadyConfigured", "NoFreeSlotAvailable", an update result, or
         /// "EnumerationFailure". Both enumerations must succeed first, because the checks below
@@ -62,7 +62,7 @@ namespace OOBHelper
         {
             string status = EnumerateIdracString("DCIM_iDRACCardString",session);
             string profileStatus = EnumerateIdracCardEnumerationProfile("DCIM_iDRACCardEnumeration", session);
-            this.SlotStatus = null;
+            this.SlotGroupID = null;
 
             if(status == "success" && profileStatus =="success")
             {
@@ -106,7 +106,7 @@ namespace OOBHelper
                         {
                             return UpdateTrapDestination(IpV6Address, session);
                         }
-                        else if(this.SlotStatus==null)
+                        else if(this.SlotGroupID==null)
                         {
                             return "NoFreeSlotAvailable";
                         }
@@ -126,7 +126,7 @@ namespace OOBHelper
                     {
                             return UpdateTrapDestination(IpV6Address, session);
                     }
-                    else if(this.SlotStatus==null)
+                    else if(this.SlotGroupID==null)
                      {
                             return "NoFreeSlotAvailable";
                         }
@@ -193,11 +193,11 @@ namespace OOBHelper
                     status = "success";
                 }
             }
-            catch (COMException exp)
+            catch (COMException)
             {
                 status = "Service named " + profilename + "is unable to connect to the Destination machine. Please check the requested service is running in Destination machine";
             }
-            catch (TimeoutException t)
+            catch (TimeoutException)
             {
                 status = "Service named " + profilename +"is unable to connectPlease check whetther particular device is available in Destination machine";
             }
@@ -250,15 +250,15 @@ namespace OOBHelper
         }
        /// <summary>
        /// Finds the last State attribute whose InstanceID contains id. It copies that attribute's
-       /// AttributeName into attrName and its GroupID into attrValue. If nothing matches, it
+       /// AttributeName into attrName and its GroupID into attrGroupID. If nothing matches, it
        /// returns false.
        /// </summary>
        public  bool GetIDracSlotStateObject(string id)
         {
-            XmlDocument objIDracCardString = null;
+            XmlDocument slotStateDocument = null;
             bool found = false;
-            bool valuefound = false;
-            bool attributefound = false;
+            bool nameFound = false;
+            bool groupFound = false;
 
             foreach (XmlDocument response in idracSlotStateArray)
             {
@@ -271,7 +271,7 @@ namespace OOBHelper
                         // any instance under that group.
                         if (node.LocalName == "InstanceID" && node.InnerText.Contains(id))
                         {
-                            objIDracCardString = response;
+                            slotStateDocument = response;
                             found = true;
                         }                  
                     }
@@ -279,25 +279,25 @@ namespace OOBHelper
             }
             if (!found)
                 return false;
-            XmlNodeList xmlNodeList1 = objIDracCardString.FirstChild.ChildNodes;
-            foreach (XmlNode node in xmlNodeList1)
+            XmlNodeList stateNodeList = slotStateDocument.FirstChild.ChildNodes;
+            foreach (XmlNode node in stateNodeList)
             {
                 if (node.LocalName == "AttributeName")
                 {
                     attrName = node.InnerText;
-                    valuefound = true;
+                    nameFound = true;
                 }
                 if (node.LocalName == "GroupID")
                 {
-                    attrValue = node.InnerText;
-                    attributefound = true;
+                    attrGroupID = node.InnerText;
+                    groupFound = true;
                 }               
             }
             if (found == true)
             {
-                if(valuefound == true)
+                if(nameFound == true)
                 {
-                    if(attributefound == true)
+                    if(groupFound == true)
                     {
                         return true;
                     }
@@ -321,11 +321,11 @@ namespace OOBHelper
                     status = "success";
                 }                
             }
-            catch (COMException exp)
+            catch (COMException)
             {
                 status = "Service named " + profilename + "is unable to connect to the Destination machine. Please check the requested service is running in Destination machine";
             }
-            catch (TimeoutException t)
+            catch (TimeoutException)
             {
                 status = "Service named " + profilename +"is unable to connectPlease check whetther particular device is available in Destination machine";
             }
@@ -338,8 +338,8 @@ namespace OOBHelper
         public   void GetResponseItems(IWSManEnumerator COMContent)
         {
             ArrayList tmp = new ArrayList();
-            int Index1 = 0;
-            int Index2 = 0;
+            int wave1Index = 0;
+            int wave3Index = 0;
 
             if (COMContent != null)
             {
@@ -371,13 +371,13 @@ namespace OOBHelper
                                    if (node.InnerText == "Destination")
                                    {
                                        isWave3 = true;
-                                       Wave3Attributes[Index2++] = response;
+                                       Wave3Attributes[wave3Index++] = response;
                                        
 								   }
                                    else if(node.InnerText == "DestIPv6Addr"|| node.InnerText == "DestIPv4Addr")
                                    {
                                        isWave1 = true;
-                                       Wave1Attributes[Index1++] = response;
+                                       Wave1Attributes[wave1Index++] = response;
                                    }
                                }
 
@@ -385,8 +385,8 @@ namespace OOBHelper
                         }
                     }
                 }
-                Array.Resize(ref Wave1Attributes, Index1);
-                Array.Resize(ref Wave3Attributes, Index2);
+                Array.Resize(ref Wave1Attributes, wave1Index);
+                Array.Resize(ref Wave3Attributes, wave3Index);
             }            
         }
 
@@ -432,7 +432,7 @@ namespace OOBHelper
         private bool CheckForWave1FreeSlot(string MSIPaddress)
         {
             string isReadOnly = null;
-            string slotstatus = null;            
+            string slotGroupID = null;            
             // These values are not reset per document. A slot of the other family can reuse values
             // left by an earlier document.
             string DefaultValue = null, CurrentValue = null;
@@ -477,7 +477,7 @@ namespace OOBHelper
                             }
                             else if (node.LocalName == "GroupID")
                             {
-                                slotstatus = node.InnerText;
+                                slotGroupID = node.InnerText;
                             }
                         }
                     }
@@ -500,7 +500,7 @@ namespace OOBHelper
                         }
                         else if (node.LocalName == "GroupID")
                         {
-                            slotstatus = node.InnerText;
+                            slotGroupID = node.InnerText;
                         }
                     }
                 }
@@ -512,7 +512,7 @@ namespace OOBHelper
                     {                                          
                             this.isReadOnly = isReadOnly;                        
                             AttributeName = AttributeNameTemp;
-                            this.SlotStatus = slotstatus;                            
+                            this.SlotGroupID = slotGroupID;                            
                             return true;
                     }
                 }
@@ -527,7 +527,7 @@ namespace OOBHelper
         {
 
             string DefaultValue = null, CurrentValue = null, IsReadOnly = null;
-            string Name = null, slotstatus = null;
+            string Name = null, slotGroupID = null;
             foreach (XmlDocument response in Wave3Attributes)
             {
                 XmlNodeList xmlNodeList = response.FirstChild.ChildNodes;   
@@ -547,7 +547,7 @@ namespace OOBHelper
                     }
                     else if (node.LocalName == "GroupID" )
                     {
-                        slotstatus = node.InnerText;
+                        slotGroupID = node.InnerText;
                     }
                     else if (node.LocalName == "IsReadOnly" )
                     {
@@ -558,7 +558,7 @@ namespace OOBHelper
                 {
                     if (CurrentValue == DefaultValue)
                     {
-                        this.SlotStatus = slotstatus;
+                        this.SlotGroupID = slotGroupID;
                         this.AttributeName = Name;
                         this.isReadOnly = IsReadOnly;                        
                         return true;
@@ -577,14 +577,12 @@ namespace OOBHelper
             // Checked before any request is sent, so nothing is changed on a read-only slot.
             if (this.isReadOnly == "true")
                 return "FieldIsReadOnly";
-            string returnValue = string.Empty;
             string xpath = string.Empty;
-            WSManClass className = new WSManClass();
             bool jobflag = false;
             string JID = string.Empty;
             string err = null;
             bool updateSuccess = false;
-            bool result1 = false;
+            bool enableSuccess = false;
             try
             {
                 string tagetResourceURI = "http://schemas.dmtf.org/wbem/wscim/1/cim-schema/2/root/dcim/" +
@@ -598,7 +596,7 @@ namespace OOBHelper
                 string iDRACDestinationInput = "<p:" + WSMethods.ApplyAttributes + "_INPUT xmlns:p='http://schemas.dmtf.org/wbem/wscim/1/cim-schema/2/root/dcim/" +
                                     WSMANClasses.iDRACCardService + "'>" +
                                     "<p:Target>iDRAC.Embedded.1</p:Target>" +
-                                     "<p:AttributeName>" + this.SlotStatus + '#' + this.AttributeName +
+                                     "<p:AttributeName>" + this.SlotGroupID + '#' + this.AttributeName +
                                     "</p:AttributeName>" +
                                     "<p:AttributeValue>" + TrapAddress +
                                     "</p:AttributeValue></p:" + WSMethods.ApplyAttributes + "_INPUT>";
@@ -611,16 +609,15 @@ namespace OOBHelper
                 {
                     TrapConfiguration.getDefinedNamespace(responseDoc.FirstChild);
                     xpath = GetXpathPrefix(responseDoc);
-                    XmlNode node1 = responseDoc.SelectSingleNode(xpath + "ReturnValue", CreateNsMgr(responseDoc.FirstChild));
-                    returnValue = string.Empty;
+                    XmlNode returnValueNode = responseDoc.SelectSingleNode(xpath + "ReturnValue", CreateNsMgr(responseDoc.FirstChild));
                     XmlNodeList selectorSet = null;
                     // A return value of 0 means the change was applied at once, and only 4096 leads to
                     // job tracking. A missing ReturnValue node counts as a failure.
-                    if ((node1 != null) && (node1.InnerText.CompareTo("0") == 0))
+                    if ((returnValueNode != null) && (returnValueNode.InnerText.CompareTo("0") == 0))
                     {
                         updateSuccess = true;
                     }
-                    else if (node1 != null && node1.InnerText.CompareTo("4096") == 0)
+                    else if (returnValueNode != null && returnValueNode.InnerText.CompareTo("4096") == 0)
                     {
                         // The job ID is read from the selector whose attribute value is
                         // InstanceID.
@@ -656,38 +653,37 @@ namespace OOBHelper
 
                 // Builds the State instance prefix from the same GroupID, so the enable request
                 // targets the group that was just written.
-                string dbFQDDStatus1 = "iDRAC.Embedded.1#"+ this.SlotStatus+"#";
+                string stateInstancePrefix = "iDRAC.Embedded.1#"+ this.SlotGroupID+"#";
               
                 // Sent only when the address was written and the slot's State attribute was found.
-                if (!updateSuccess || !GetIDracSlotStateObject(dbFQDDStatus1))
+                if (!updateSuccess || !GetIDracSlotStateObject(stateInstancePrefix))
                     return "UpdateFailure";
-                string iDRACDestinationInput1 =
+                string enableStateInput =
                 "<p:" + WSMethods.ApplyAttributes + "_INPUT xmlns:p='http://schemas.dmtf.org/wbem/wscim/1/cim-schema/2/root/dcim/" +
                 WSMANClasses.iDRACCardService + "'>" +
                 "<p:Target>iDRAC.Embedded.1</p:Target>" +
-                "<p:AttributeName>" + attrValue + '#'+ attrName +
+                "<p:AttributeName>" + attrGroupID + '#'+ attrName +
                 "</p:AttributeName>" +
                 "<p:AttributeValue>Enabled" +
                 "</p:AttributeValue></p:" + WSMethods.ApplyAttributes + "_INPUT>";
 
 
-                XmlDocument responseDoc1 = invoke(session, tagetResourceURI, WSMethods.ApplyAttributes, iDRACDestinationInput1);
+                XmlDocument enableResponseDoc = invoke(session, tagetResourceURI, WSMethods.ApplyAttributes, enableStateInput);
                 //// Handling the retrun code
 
-                if ((responseDoc1 != null) && (responseDoc1.HasChildNodes))
+                if ((enableResponseDoc != null) && (enableResponseDoc.HasChildNodes))
                 {
-                    TrapConfiguration.getDefinedNamespace(responseDoc1.FirstChild);
-                    xpath = GetXpathPrefix(responseDoc1);
-                    XmlNode node1 = responseDoc1.SelectSingleNode(xpath + "ReturnValue", CreateNsMgr(responseDoc1.FirstChild));
-                    returnValue = string.Empty;
+                    TrapConfiguration.getDefinedNamespace(enableResponseDoc.FirstChild);
+                    xpath = GetXpathPrefix(enableResponseDoc);
+                    XmlNode returnValueNode = enableResponseDoc.SelectSingleNode(xpath + "ReturnValue", CreateNsMgr(enableResponseDoc.FirstChild));
                     XmlNodeList selectorSet = null;
-                    if ((node1 != null) && (node1.InnerText.CompareTo("0") == 0))
+                    if ((returnValueNode != null) && (returnValueNode.InnerText.CompareTo("0") == 0))
                     {
-                        result1 = true;
+                        enableSuccess = true;
                     }
-                    else if (node1 != null && node1.InnerText.CompareTo("4096") == 0)
+                    else if (returnValueNode != null && returnValueNode.InnerText.CompareTo("4096") == 0)
                     {
-                        selectorSet = responseDoc1.GetElementsByTagName("wsman:Selector");
+                        selectorSet = enableResponseDoc.GetElementsByTagName("wsman:Selector");
 
                         foreach (XmlNode node in selectorSet)
                         {
@@ -710,7 +706,7 @@ namespace OOBHelper
 
                                 if (jobflag)
                                 {
-                                    result1 = true;
+                                    enableSuccess = true;
                                 }
                             }
                         }
@@ -719,18 +715,18 @@ namespace OOBHelper
                 // Both steps must succeed.
                 if (updateSuccess == true)
                 {
-                    if(result1 == true)
+                    if(enableSuccess == true)
                     {
                         return "UpdatedSuccess";
                     }
                 }
                 return "UpdateFailure";
             }
-            catch (COMException exp)
+            catch (COMException)
             {
                 err = "Service is unable to connect to the Destination machine. Please check the requested service is running in Destination machine";
             }
-            catch (TimeoutException t)
+            catch (TimeoutException)
             {
                 err = "Service is unable to connect. Please check whetther particular device is available in Destination machine";
             }
@@ -758,7 +754,7 @@ namespace OOBHelper
                 }
                 document.LoadXml(result);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 document = null;
             }
@@ -782,7 +778,7 @@ namespace OOBHelper
                     else
                         return null;
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     return null;
                 }
@@ -845,7 +841,7 @@ namespace OOBHelper
                     else
                         return null;
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     return null;
                 }
@@ -905,7 +901,7 @@ namespace OOBHelper
                     success = false;
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 success = false;
             }
@@ -952,7 +948,7 @@ namespace OOBHelper
                 else
                     return null;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return null;
             }
