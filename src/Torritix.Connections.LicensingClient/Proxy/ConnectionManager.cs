@@ -123,7 +123,7 @@ namespace Torritix.Connections.LicensingClient.Proxy
                 credentials = CredentialCache.DefaultCredentials;
             }
             byPassCache = false;
-            Connect(_baseUrl, 30000, credentials);
+            Connect(_baseUrl, Constants.TimeOut, credentials);
         }
 
         /// <summary>
@@ -147,7 +147,7 @@ namespace Torritix.Connections.LicensingClient.Proxy
             // A zero timeout becomes 30000. This value is multiplied by 1000 later, the same as
             // any value passed in.
             if (timeout == 0) { 
-                timeout = 30000;
+                timeout = Constants.TimeOut;
             }
             this.byPassCache = byPassCache;
             // The two-argument overload goes through the same locked Connect, so all settings
@@ -170,7 +170,7 @@ namespace Torritix.Connections.LicensingClient.Proxy
             byPassCache = false;
             // DefaultCredentials is always passed here. The credentials local has no effect on the
             // call.
-            Connect(baseUrl, 30000, CredentialCache.DefaultCredentials);
+            Connect(baseUrl, Constants.TimeOut, CredentialCache.DefaultCredentials);
         }
 
         /// <summary>
