@@ -21,7 +21,7 @@ namespace OOBHelper
     public class Wsman : ServicedComponent,IWsman
     {
         private int m_flagSkipCNCheck;
-        private int m_flagSkipEncoding;
+        private int m_flagUTF8Encoding;
         private int m_flagSkipCACheck;
 
         private ILicenseDataSource licenseDS;
@@ -100,43 +100,43 @@ namespace OOBHelper
         /// </summary>
         private IWSManSession OpenSession()
         {
-            WSManAutomation.WSManClass objSession = new WSManAutomation.WSManClass();
+            WSManAutomation.WSManClass objWsMan = new WSManAutomation.WSManClass();
             
-            objConnectionOptions = (WSManAutomation.IWSManConnectionOptions)objSession.CreateConnectionOptions();
+            objConnectionOptions = (WSManAutomation.IWSManConnectionOptions)objWsMan.CreateConnectionOptions();
             
             objConnectionOptions.UserName = UserName;
             
             objConnectionOptions.Password = Password;
 
-            int m_SessionFlags = 0;
-            m_flagSkipCNCheck = m_flagSkipEncoding = m_flagSkipCACheck = 0;
+            int sessionFlags = 0;
+            m_flagSkipCNCheck = m_flagUTF8Encoding = m_flagSkipCACheck = 0;
             
             if (SkipCNCheck)
             {
-                m_flagSkipCNCheck = objSession.SessionFlagSkipCNCheck();
+                m_flagSkipCNCheck = objWsMan.SessionFlagSkipCNCheck();
             }
             if (!string.IsNullOrEmpty(Encoding) && Encoding.ToUpper().Equals(HelperConstants.UTF_ENCODING))
             {
-                m_flagSkipEncoding = objSession.SessionFlagUTF8();
+                m_flagUTF8Encoding = objWsMan.SessionFlagUTF8();
             }
             if (SkipCACheck)
             {
-                m_flagSkipCACheck = objSession.SessionFlagSkipCACheck();
+                m_flagSkipCACheck = objWsMan.SessionFlagSkipCACheck();
             }                
             
-            m_SessionFlags = m_flagSkipEncoding |
-                             objSession.SessionFlagUseBasic() |
+            sessionFlags = m_flagUTF8Encoding |
+                             objWsMan.SessionFlagUseBasic() |
                              m_flagSkipCNCheck |
                              m_flagSkipCACheck |
-                             objSession.SessionFlagCredUsernamePassword();                
+                             objWsMan.SessionFlagCredUsernamePassword();                
 
             string strConnection = HelperConstants.HTTPS_HEADER
                                    + IpAddress
                                    + HelperConstants.COLON
                                    + Port.ToString();
             
-            return (WSManAutomation.IWSManSession)objSession.CreateSession(strConnection,
-                                            m_SessionFlags,
+            return (WSManAutomation.IWSManSession)objWsMan.CreateSession(strConnection,
+                                            sessionFlags,
                                             objConnectionOptions);
         }
 
