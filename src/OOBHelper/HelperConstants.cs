@@ -12,7 +12,7 @@ namespace OOBHelper
         public const string MP_ERROR_LOG_FOLDER = "/WelvoZa_Logs";
         public const string TEMP_FOLDER = "/Temp";
         public const string WSMAN_LOG_FILE = "/WelvoZa_";
-		public const string WSMAN_LOG_FILE2 = "/VendorLicensingExceptions";
+		public const string LICENSING_LOG_FILE = "/VendorLicensingExceptions";
 
 
     }

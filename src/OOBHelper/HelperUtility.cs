@@ -58,7 +58,7 @@ namespace OOBHelper
             ExceptionMsg.AppendLine(" ----- End of error info ----");
 
             string logFilePath = dirPath + 
-                                HelperConstants.WSMAN_LOG_FILE2 
+                                HelperConstants.LICENSING_LOG_FILE 
                                 + "_{" + Guid.NewGuid() + "}"
                                 + ".log";
             File.AppendAllText(logFilePath, ExceptionMsg.ToString());
@@ -85,7 +85,7 @@ namespace OOBHelper
             }
 
             string logFilePath = dirPath +
-                                 HelperConstants.WSMAN_LOG_FILE2
+                                 HelperConstants.LICENSING_LOG_FILE
                                  + ".log";
             File.AppendAllText(logFilePath, msg + "\r\n");
         }
