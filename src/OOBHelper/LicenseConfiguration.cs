@@ -35,8 +35,7 @@ namespace OOBHelper
 
         public ILicenseUsageMetrics GetLicenseUsageMetricsForFeature(string productName, string productVersion, string featureName)
         {
-            ILicenseUsageMetrics licenseUsage = licenseDS.issueLicenseCommand(productName, productVersion, featureName);
-            return licenseUsage;
+            return licenseDS.issueLicenseCommand(productName, productVersion, featureName);
         }
 
         #endregion

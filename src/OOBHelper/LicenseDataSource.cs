@@ -28,10 +28,10 @@ namespace OOBHelper
             int errorCode = (int)licResponse.ErrorType;
             licenseUsage.setErrorCode(errorCode);
 
-            int numOfInUseLicensesForFeature = (int)licResponse.LicensesAllocatedForFeature;
+            int numOfInUseLicensesForFeature = licResponse.LicensesAllocatedForFeature;
             licenseUsage.setNumOfInUseLicensesForFeature(numOfInUseLicensesForFeature);
 
-            int totalCapacity = (int)licResponse.TotalCapacity;
+            int totalCapacity = licResponse.TotalCapacity;
             licenseUsage.setTotalNodeLicensesForFeature(totalCapacity);
 
             int licenseHealth = (int)licResponse.LicenseHealth;
