@@ -90,8 +90,7 @@ namespace Torritix.Connections.LicensingClient.Util
         /// </summary>
         public static string[] getLicenseFieldsfromKey(string lic2Parse)
         {
-            string[] retarray=System.Text.RegularExpressions.Regex.Split(lic2Parse, CachingConstants.licenseFieldDelim);
-            return retarray;
+            return Regex.Split(lic2Parse, CachingConstants.licenseFieldDelim);
            
         }
                                                 
